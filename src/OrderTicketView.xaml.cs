@@ -749,11 +749,10 @@ namespace OrderTicket.Views
             String result = "";
             try
             {
-                // Throws if Tag is null; the catch then logs it and an empty string is returned
-                // instead of a partial setting.
+                // A ticket with no symbol yet has no Tag; it is saved as an empty string.
                 var setting = new JObject
                 {
-                    ["Tag"] = this.Tag.ToString()
+                    ["Tag"] = this.Tag == null ? "" : this.Tag.ToString()
                 };
                 var symbol = this.viewModel.Symbol == null ? "" : this.viewModel.Symbol;
                 // The symbol is saved in HOT form; SetSettingString converts it again with
@@ -805,10 +804,6 @@ namespace OrderTicket.Views
                         // the search mask is shown in the meantime.
                         if (this.m_symbolInfo != null)
                         {
-                            // Symbol is set before SetSymbol is called, so SetSymbol sees the same
-                            // value and returns early without clearing data, querying positions or
-                            // fetching preferences.
-                            this.viewModel.Symbol = this.m_symbol;
                             this.SetSymbol(this.m_symbolInfo);
                         }
                         else
