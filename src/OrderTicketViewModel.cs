@@ -21,7 +21,7 @@ namespace OrderTicket.ViewModels
     public class OrderTicketViewModel
     {
         /// <summary>
-        ///     Commom log
+        ///     Common log
         /// </summary>
         private static readonly ICommonLogs commonLogs = OrderTicketModule.CommonLogs;
 
