@@ -29,7 +29,7 @@ namespace OrderTicket.Views
     public partial class OrderTicketView : SimpleSymbolWidget
     {
         /// <summary>
-        ///     Commom log
+        ///     Common log
         /// </summary>
         private static readonly ICommonLogs commonLogs = OrderTicketModule.CommonLogs;
 
@@ -128,8 +128,8 @@ namespace OrderTicket.Views
                 if (args != null)
                 {
                     var data = args.Args;
-                    var s = data as SymbolInfoBase;
-                    if (s != null)
+                    var symbolLookupData = data as SymbolInfoBase;
+                    if (symbolLookupData != null)
                     {
 
                         // SetSymbol touches controls and the view model, so it is queued to the UI
@@ -140,7 +140,7 @@ namespace OrderTicket.Views
                         {
                             try
                             {
-                                this.SetSymbol(s);
+                                this.SetSymbol(symbolLookupData);
                             }
                             catch (Exception ex)
                             {
@@ -185,10 +185,10 @@ namespace OrderTicket.Views
                                 {
                                     break;
                                 }
-                                var setType = arguments.AddType;
+                                var addType = arguments.AddType;
 
                                 // 收到訂閱行情成份商品
-                                if (setType == 0)
+                                if (addType == 0)
                                 {
                                     // 開新分頁 
                                     if (arguments.IsAddNewTab)
@@ -273,7 +273,7 @@ namespace OrderTicket.Views
                                 // AddType 1 is checked only after the AddType 0 block, which
                                 // always breaks; any other AddType falls through to the final
                                 // break and is ignored.
-                                if (setType == 1)
+                                if (addType == 1)
                                 {
 
                                     var data = args.Args;
@@ -888,16 +888,16 @@ namespace OrderTicket.Views
             this.SyncSymbol = openWidgetEventPlatformArgs.SyncSymbol;
             // BrokerId goes into m_broker and AccountId into m_account; empty values keep whatever
             // is already stored.
-            string accountId = openWidgetEventPlatformArgs.BrokerId;
-            string accountNumber = openWidgetEventPlatformArgs.AccountId;
+            string brokerId = openWidgetEventPlatformArgs.BrokerId;
+            string accountId = openWidgetEventPlatformArgs.AccountId;
 
+            if (!string.IsNullOrEmpty(brokerId))
+            {
+                m_broker = brokerId;
+            }
             if (!string.IsNullOrEmpty(accountId))
             {
-                m_broker = accountId;
-            }
-            if (!string.IsNullOrEmpty(accountNumber))
-            {
-                m_account = accountNumber;
+                m_account = accountId;
             }
 
             // 註冊商品訂閱
