@@ -127,8 +127,7 @@ namespace OrderTicket.Views
                 var args = obj as EventPlatformArgs;
                 if (args != null)
                 {
-                    var data = args.Args;
-                    var symbolLookupData = data as SymbolInfoBase;
+                    var symbolLookupData = args.Args as SymbolInfoBase;
                     if (symbolLookupData != null)
                     {
 
@@ -216,10 +215,9 @@ namespace OrderTicket.Views
                                     }
 
                                     // 手動取代目前分頁
-                                    var data = args.Args;
                                     // Without IsAddNewTab, a single symbol replaces the one shown
                                     // in this window.
-                                    var symbolLookupData = data as SymbolInfoBase;
+                                    var symbolLookupData = args.Args as SymbolInfoBase;
                                     if (symbolLookupData != null)
                                     {
                                         this.Dispatcher.BeginInvoke(
@@ -276,8 +274,7 @@ namespace OrderTicket.Views
                                 if (addType == 1)
                                 {
 
-                                    var data = args.Args;
-                                    var symbolLookupData = data as SymbolInfoBase;
+                                    var symbolLookupData = args.Args as SymbolInfoBase;
                                     if (symbolLookupData != null)
                                     {
                                         // 如果沒有商品的情況下, 直接設定本畫面
@@ -796,9 +793,7 @@ namespace OrderTicket.Views
                     if (settingJObject["Symbol"] != null)
                     {
                         this.m_symbol = settingJObject["Symbol"].ToString();
-                        var symbolInfo = OrderTicketModule.SymbolInfoService.GetSymbolInfo(viewModel.ConvertToHOT(this.m_symbol));
-
-                        this.m_symbolInfo = symbolInfo;
+                        this.m_symbolInfo = OrderTicketModule.SymbolInfoService.GetSymbolInfo(viewModel.ConvertToHOT(this.m_symbol));
                         // When the symbol cannot be resolved yet, the raw code stays in m_symbol
                         // and OnSymbolClassificationsUpdate retries once classifications arrive;
                         // the search mask is shown in the meantime.
@@ -1083,9 +1078,7 @@ namespace OrderTicket.Views
             // set, later updates do nothing.
             if (m_symbolInfo == null && !string.IsNullOrEmpty(m_symbol))
             {
-                var symbolInfo = OrderTicketModule.SymbolInfoService.GetSymbolInfo(viewModel.ConvertToHOT(m_symbol));
-
-                m_symbolInfo = symbolInfo;
+                m_symbolInfo = OrderTicketModule.SymbolInfoService.GetSymbolInfo(viewModel.ConvertToHOT(m_symbol));
                 this.SetSymbol(this.m_symbolInfo);
             }
         }
