@@ -530,15 +530,6 @@ namespace OrderTicket.Views
         }
 
         /// <summary>
-        /// Same character set as IsTextAllowed_Num: digits, dot and minus.
-        /// </summary>
-        private static bool IsTextAllowed_PosNum2(string text)
-        {
-            var regex = new Regex("[^0-9.-]+"); // 此為不可輸入的字元
-            return !regex.IsMatch(text); // 比對不可輸入的字元是否有在輸入的字串中
-        }
-
-        /// <summary>
         /// The is text allowed_ pos int.
         /// </summary>
         /// <param name="text">
@@ -587,7 +578,7 @@ namespace OrderTicket.Views
             {
                 if (viewModel.Symbol.Contains("TC.F2") || viewModel.Symbol.Contains("TC.O2"))
                 {
-                    e.Handled = !IsTextAllowed_PosNum2(e.Text);
+                    e.Handled = !IsTextAllowed_Num(e.Text);
                     return;
                 }
                 e.Handled = !IsTextAllowed_PosNum(e.Text);
@@ -986,19 +977,12 @@ namespace OrderTicket.Views
                 if (!string.IsNullOrEmpty(symbolLookupData.Symbol))
                 {
                     // 產品要求自動把TC視窗商商品代號轉成顯示ＯＥ的投資組合商品代號
-                    var symbolString = symbolLookupData.Symbol;
                     var tcSymbolString = this.viewModel.ConvertFromHOT(symbolLookupData.Symbol);
 
                     // Returns when the new symbol matches the current one in either its raw or its
                     // ConvertFromHOT form, so reselecting the same instrument keeps the entered
                     // quantity, price and account data.
-                    if (this.viewModel.Symbol == symbolString || this.viewModel.Symbol == tcSymbolString)
-                    {
-                        return;
-                    }
-
-                    // This check is already covered by the comparison just above.
-                    if (this.viewModel.Symbol == symbolLookupData.Symbol)
+                    if (this.viewModel.Symbol == symbolLookupData.Symbol || this.viewModel.Symbol == tcSymbolString)
                     {
                         return;
                     }
